@@ -2,6 +2,7 @@ namespace SilverlightApplication2.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
     using System.IO;
     using Telerik.Windows.Controls;
     using Telerik.Windows.Controls.DragDrop;
@@ -120,6 +121,12 @@ namespace SilverlightApplication2.Tests
             Assert.Equal("Appointment 2, Appointment 3", Subjects(this.Model.Appointments1));
             Assert.Equal("Appointment 10, Appointment 11, Appointment 2", Subjects(this.Model.Appointments4[2].Appointments));
             Assert.True(((RadTreeViewItem)this.Find("Room 3 Count:3")).IsExpanded);
+
+            var appointment = this.Model.Appointments1[1];
+            var occurrences = new ObservableCollection<IOccurrence>();
+            ((RadTreeViewItem)this.Find("Room 1 Count:2")).ItemsSource = occurrences;
+            Assert.True(this.Drag("Appointment 3", "Room 1 Count:2"));
+            Assert.Same(appointment, Assert.Single(occurrences));
         }
 
         private static string Subjects(IEnumerable<Appointment> appointments)

@@ -90,9 +90,9 @@ namespace Telerik.Windows.Controls.TreeView
             IEnumerable<Type> dataTypes = DataObjectHelper.GetFormats(data, false).Select(format => Type.GetType(format)).OfType<Type>();
             IEnumerable<Type> convertTypes = this.DataConverter.GetConvertToFormats().Select(format => Type.GetType(format)).OfType<Type>();
 
-            // The drop fits when the branch item type derives from, or equals, a type the data
-            // carries or the converter can produce.
-            return dataTypes.Union(convertTypes).Any(t => t.IsAssignableFrom(type));
+            // The drop fits when a type the data carries or the converter can produce derives
+            // from, or equals, the branch item type.
+            return dataTypes.Union(convertTypes).Any(t => type.IsAssignableFrom(t));
         }
     }
 }
